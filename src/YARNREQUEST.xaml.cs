@@ -13,22 +13,16 @@ using System.Data.OracleClient;
 
 using ReflectionStudio.Core.Events;
 
-using ReflectionStudio.Core.SmartPackages;
-using ReflectionStudio.Core.SmartUIT.UIService;
 using ReflectionStudio.Core.DataServices;
 using ReflectionStudio.Core;
 using Microsoft.Win32;
 
 using ReflectionStudio.Core.Helpers;
-using ReflectionStudio.Core.Objects;
 using ReflectionStudio.Components.UserControls;
 
 
-using Labs.Shared;
-using Labs.Shared.Shell;
 using System.ComponentModel;
 using ReflectionStudio.Core.Database;
-using ReflectionStudio.Core.SimpleController;
 
 using ExcelX.ExcelLib;
 using System.Diagnostics;
@@ -49,6 +43,7 @@ namespace WPFExcelReport
         YARNREQUESTData m_DataX;
         public DataSet setResult = null;
         private DataRow dwUI;
+        private DatePicker dateChooser;
         private YARNREQUESTReport m_rpt = null;
         bool flagRegenerateLastMonthData = false;
         public INTEXDataSet setUI

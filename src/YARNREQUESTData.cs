@@ -14,7 +14,6 @@ using System.Data.OracleClient;
 
 using ExcelX.ExcelLib;
 using ReflectionStudio.Core.Events;
-using ReflectionStudio.Core.Objects;
 
 namespace WPFExcelReport
 {
@@ -320,8 +319,8 @@ as wei,REQWEI
                         EYARNDES = dr["GSGARNBEZ"].ToString().Trim();
                         ECOLOR = dr["GAFARBE"].ToString().Trim();
                         ECOLORDES = dr["GSCBEZ"].ToString().Trim();
-                        // A null or non-numeric REQWEI throws here; the catch below then returns
-                        // setRaw without the summary or the raw table.
+                        // SetDefault has made a null REQWEI 0; a non-numeric one throws here, and the
+                        // catch below then returns setRaw without the summary or the raw table.
                         EREQUESTWEI = Convert.ToDouble(dr["REQWEI"].ToString());
 
 

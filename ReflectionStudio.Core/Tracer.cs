@@ -1,0 +1,13 @@
+using System;
+
+namespace ReflectionStudio.Core.Events
+{
+    public static class Tracer
+    {
+        public static void Error(string message, Exception ex)
+        {
+            Console.Error.WriteLine(message);
+            Console.Error.WriteLine(ex);
+        }
+    }
+}
