@@ -71,8 +71,8 @@ namespace WPFExcelReport
         DataTable tbYARNSummary=null;
 
         /// <summary>
-        /// This constructor alone builds the transaction list and the YARNREQSUM table; an instance
-        /// made through the parameter constructor has tbYARNSummary null, so GetREQWEI fails on it.
+        /// Builds the transaction list and the YARNREQSUM table; the parameter constructor takes
+        /// the same table from here.
         /// </summary>
         public YARNREQUESTData()
         {
@@ -94,7 +94,8 @@ namespace WPFExcelReport
         public YARNREQUESTData(Dictionary<string, Object> DicGlobalPara)
             : base(DicGlobalPara)
         {
-
+            BuildTrisList();
+            tbYARNSummary = new YARNREQUESTData().tbYARNSummary;
         }
 
         private void BuildTrisList()

@@ -174,9 +174,7 @@ namespace WPFExcelReport
             exAgent.Open(fullPath);
             exAgent.Company = this.strCompany;
             exAgent.strExcelFile = strExcelFile;
-            // The date parts are not zero padded, so 5 March gives a suffix such as year followed
-            // by "35".
-            string fileNameDate = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Day.ToString();
+            string fileNameDate = DateTime.Now.ToString("yyyyMMdd");
             path = @"Planning\原料申购分析" + fileNameDate + ".xls";
             // The time without colons becomes the sheet's program name, so two exports in the same
             // minute get the same name.
@@ -203,7 +201,7 @@ namespace WPFExcelReport
             exAgent.Open(fullPath);
             exAgent.Company = this.strCompany;
             exAgent.strExcelFile = strExcelFile;
-            string fileNameDate = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Day.ToString();
+            string fileNameDate = DateTime.Now.ToString("yyyyMMdd");
             path = @"Planning\原料申购单" + fileNameDate + ".xls";
             progName = System.DateTime.Now.ToShortTimeString().Replace(":", "");
 

@@ -101,7 +101,7 @@ namespace WPFExcelReport.Tests
         private static ISheet Export(Dictionary<string, Object> dicParamater, INTEXDataSet setUI, bool requestForm)
         {
             DateTime now = DateTime.Now;
-            string file = Path.Combine("Planning", (requestForm ? "原料申购单" : "原料申购分析") + now.Year + now.Month + now.Day + ".xls");
+            string file = Path.Combine("Planning", (requestForm ? "原料申购单" : "原料申购分析") + now.ToString("yyyyMMdd") + ".xls");
             File.Delete(file);
 
             ExcelAgent agent = new YARNREQUESTData(dicParamater).exAgent;
@@ -153,6 +153,12 @@ namespace WPFExcelReport.Tests
             Assert.Equal(expected.OrderBy(p => p.Key), Totals(setUI).OrderBy(p => p.Key));
 
             Assert.Equal(expected.OrderBy(p => p.Key), Totals(Query(data)).OrderBy(p => p.Key));
+
+            // Made through the parameter constructor, as btnPrint_Click and GenerateReport do.
+            YARNREQUESTData dataX = new YARNREQUESTData(Parameters());
+            dataX.OracleDB = data.OracleDB;
+            dataX.proxy = data.proxy;
+            Assert.Equal(expected.OrderBy(p => p.Key), Totals(Query(dataX)).OrderBy(p => p.Key));
         }
 
         [Fact]
