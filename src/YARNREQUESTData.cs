@@ -193,7 +193,7 @@ namespace WPFExcelReport
 
                 if (ds.Tables.Count > 0)
                 {
-                    tbGAAUFYARN = ds.Tables[0] as DataTable;
+                    tbGAAUFYARN = ds.Tables[0];
                     // Renamed so the screen and FillInExcelData can find the table as GAAUFYARN
                     // after merging.
                     tbGAAUFYARN.TableName = "GAAUFYARN";
@@ -280,7 +280,7 @@ as wei,REQWEI
 
                 if (ds.Tables.Count > 0)
                 {
-                    tbGAAUFYARN = ds.Tables[0] as DataTable;
+                    tbGAAUFYARN = ds.Tables[0];
 
 
                     SetDefault(tbGAAUFYARN);
@@ -328,7 +328,7 @@ as wei,REQWEI
                         // A linear search of the list for every row, so the cost grows with rows
                         // times distinct keys. Descriptions are not part of the key.
                         IEnumerable<YARNSummary>
-                        selectedDatas = from wgsum in ListYARNSummary.Cast<YARNSummary>()
+                        selectedDatas = from wgsum in ListYARNSummary
                                         where wgsum.ARTICLE == EARTICLE
                                         && wgsum.TYPE == ETYPE
                                         && wgsum.YARN == EYARN
@@ -339,8 +339,7 @@ as wei,REQWEI
 
                         foreach (YARNSummary data in selectedDatas)
                         {
-                            YARNSummary osm = data;
-                            sm = osm;
+                            sm = data;
                             // Adds the weight onto the existing total in place, since YARNSummary
                             // is a class and the list holds the same object.
                             sm.REQUESTWEI += EREQUESTWEI;
@@ -364,8 +363,7 @@ as wei,REQWEI
 
                     foreach (DataRow dr1 in RowsToDelete)
                     {
-                        DataRow dr2 = dr1;
-                        dr2.Delete();
+                        dr1.Delete();
                     }
 
                     ds.AcceptChanges();
@@ -377,19 +375,18 @@ as wei,REQWEI
 
                     foreach (YARNSummary obj in ListYARNSummary)
                     {
-                        YARNSummary os = obj;
                         ndr = tbYARNSummary.NewRow();
 
-                        ndr["ARTICLE"] = os.ARTICLE;
-                        ndr["TYPE"] = os.TYPE;
-                        ndr["YARN"] = os.YARN;
-                        ndr["YARNDES"] = os.YARNDES;
+                        ndr["ARTICLE"] = obj.ARTICLE;
+                        ndr["TYPE"] = obj.TYPE;
+                        ndr["YARN"] = obj.YARN;
+                        ndr["YARNDES"] = obj.YARNDES;
 
-                        ndr["COLOR"] = os.COLOR;
-                        ndr["COLORDES"] = os.COLORDES;
+                        ndr["COLOR"] = obj.COLOR;
+                        ndr["COLORDES"] = obj.COLORDES;
 
 
-                        ndr["REQUESTWEI"] = os.REQUESTWEI;
+                        ndr["REQUESTWEI"] = obj.REQUESTWEI;
 
                         tbYARNSummary.Rows.Add(ndr);
 

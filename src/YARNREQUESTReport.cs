@@ -63,7 +63,7 @@ namespace WPFExcelReport
                 int yBase = yStart;
 
                 //获取数据表（源数据）
-                DataTable dt = setSoruce.Tables["GAAUFYARN"] as DataTable;
+                DataTable dt = setSoruce.Tables["GAAUFYARN"];
 
                 //遍历数据表的行
                 foreach (DataRow dr in dt.Rows)
@@ -101,7 +101,7 @@ namespace WPFExcelReport
                 int yBase = yStart;
 
                 //获取数据表（源数据）
-                DataTable dt = setSoruce.Tables["YARNREQSUM"] as DataTable;
+                DataTable dt = setSoruce.Tables["YARNREQSUM"];
 
 
                 //遍历数据表的行
