@@ -1,4 +1,3 @@
-// WPFExcelReport/YARNREQUESTReport.cs
 using ExcelX.ExcelLib;
 using ReflectionStudio.Core.Events;
 using System;
