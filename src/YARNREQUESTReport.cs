@@ -53,7 +53,7 @@ namespace WPFExcelReport
         /// <summary>
         /// 将数据填充到Excel的指定行列中
         /// </summary>
-        public void FillInExcelData(ArrayList columns, DataSet setSoruce, int xStart = 2, int yStart = 1)
+        public void FillInExcelData(ArrayList columns, DataSet setSource, int xStart = 2, int yStart = 1)
         {
             try
             {
@@ -62,7 +62,7 @@ namespace WPFExcelReport
                 int yBase = yStart;
 
                 //获取数据表（源数据）
-                DataTable dt = setSoruce.Tables["GAAUFYARN"];
+                DataTable dt = setSource.Tables["GAAUFYARN"];
 
                 //遍历数据表的行
                 foreach (DataRow dr in dt.Rows)
@@ -89,7 +89,7 @@ namespace WPFExcelReport
             }
         }
 
-        public void FillInExcelData1(ArrayList columns, DataSet setSoruce, int xStart = 2, int yStart = 1)
+        public void FillInExcelData1(ArrayList columns, DataSet setSource, int xStart = 2, int yStart = 1)
         {
             try
             {
@@ -100,7 +100,7 @@ namespace WPFExcelReport
                 int yBase = yStart;
 
                 //获取数据表（源数据）
-                DataTable dt = setSoruce.Tables["YARNREQSUM"];
+                DataTable dt = setSource.Tables["YARNREQSUM"];
 
 
                 //遍历数据表的行
